@@ -185,16 +185,16 @@ namespace KNmTipceBD
         /// </summary>
         public object AS_DataRequest([MarshalAs(UnmanagedType.BStr)] string ProviderName, object Data)
         {
-            object[] AdjustedParams; 
-            if (!(Data is DBNull))
-                AdjustedParams = (object[])Data;
-            else
-            {
-                AdjustedParams = new object[1];
-                AdjustedParams[0] = "";
-            }
+            object[] AdjustedParams = null; 
             try
             {
+                if (!(Data is DBNull))
+                    AdjustedParams = (object[])Data;
+                else
+                {
+                    AdjustedParams = new object[1];
+                    AdjustedParams[0] = "";
+                }
                 return com.AS_DataRequest(ProviderName, AdjustedParams);
             }
             catch (FaultException error)
@@ -405,16 +405,16 @@ namespace KNmTipceBD
         /// </summary>
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] AdjustedParams; 
-            if (pDataIN is DBNull)
-            {
-                AdjustedParams = new object[1];
-                AdjustedParams[0] = "";
-            }
-            else
-                AdjustedParams = (object[])(pDataIN);
             try
             {
+                object[] AdjustedParams; 
+                if (pDataIN is DBNull)
+                {
+                    AdjustedParams = new object[1];
+                    AdjustedParams[0] = "";
+                }
+                else
+                    AdjustedParams = (object[])(pDataIN);
 
 
                 object[] putout; 

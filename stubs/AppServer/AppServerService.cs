@@ -12,7 +12,7 @@ using System.Threading;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServerService : IAppServerService
     {
         static readonly Dictionary<string, List<string>> Tables = new Dictionary<string, List<string>>();

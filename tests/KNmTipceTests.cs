@@ -270,9 +270,13 @@ namespace KNmTipceBD.Tests
             var port = FreePort();
             var host = AppServerService.Open(port);
             var server = Connect(port);
+            using var loggingIn = Connect(port);
             host.Abort();
+            int result;
+            string error;
 
             Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => server.BuscarFechaServidor()).Message);
+            Assert.Contains("ingrese nuevamente", Assert.Throws<COMException>(() => Login(loggingIn, "ana", out result, out error)).Message);
             server.Dispose();
         }
 

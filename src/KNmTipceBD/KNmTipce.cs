@@ -58,13 +58,14 @@ namespace KNmTipceBD
         string g_valueB;
 
         /// <summary>
-        /// Replaces com with a new channel each time it is called. The old channel is not closed
-        /// here.
+        /// Replaces com with a new channel each time it is called. The old channel is aborted
+        /// first.
         /// </summary>
         public void Set_Appserver([MarshalAs(UnmanagedType.BStr)] string valueA, [MarshalAs(UnmanagedType.BStr)] string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            (com as IClientChannel)?.Abort();
 
             var _Servicio = new KactusDiscovery.ServiceWrapper<IAppServerService>(valueA, valueB);
             com = _Servicio.Channel;
@@ -384,12 +385,12 @@ namespace KNmTipceBD
             }
             catch (System.TimeoutException sEx)
             {
-                // A timeout does not throw. It returns 0 with the timeout text in p_txtError, and
-                // InicializaServer treats a 0 return as success.
+                // A timeout throws the session-expired text, so InicializaServer does not take it
+                // for a successful login.
                 p_data_out = 0;
                 p_txtError = sEx.Message;
 
-                return 0; 
+                throw new COMException(sEx.GetType().FullName + Message);
             }
             
             catch (Exception ex)
@@ -480,8 +481,7 @@ namespace KNmTipceBD
 
         /// <summary>
         /// A channel in the Faulted state cannot be closed gracefully, and Close would throw, so it
-        /// is aborted instead. Only the current channel is released; earlier ones replaced by
-        /// Set_Appserver are not.
+        /// is aborted instead. Earlier channels were aborted by Set_Appserver.
         /// </summary>
         public void Dispose()
         {

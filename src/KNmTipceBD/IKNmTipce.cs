@@ -12,7 +12,7 @@ namespace KNmTipceBD
     [ComVisible(true)]
     public interface IKNmTipce
     {
-        void Set_Appserver([MarshalAs(UnmanagedType.BStr)] string valueA, [MarshalAs(UnmanagedType.BStr)] string valueB);
+        void Set_Appserver([MarshalAs(UnmanagedType.BStr)] string host, [MarshalAs(UnmanagedType.BStr)] string port);
         /// <summary>
         /// Its data is cached by KNmTipce and replayed when the connection is re-established.
         /// </summary>

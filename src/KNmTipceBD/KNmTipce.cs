@@ -40,7 +40,7 @@ namespace KNmTipceBD
         /// </summary>
         void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) != 0)
             {
                 throw new COMException(g_Txterror);
@@ -54,20 +54,20 @@ namespace KNmTipceBD
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_host;
+        string g_port;
 
         /// <summary>
         /// Replaces com with a new channel each time it is called. The old channel is aborted
         /// first.
         /// </summary>
-        public void Set_Appserver([MarshalAs(UnmanagedType.BStr)] string valueA, [MarshalAs(UnmanagedType.BStr)] string valueB)
+        public void Set_Appserver([MarshalAs(UnmanagedType.BStr)] string host, [MarshalAs(UnmanagedType.BStr)] string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             (com as IClientChannel)?.Abort();
 
-            var _Servicio = new KactusDiscovery.ServiceWrapper<IAppServerService>(valueA, valueB);
+            var _Servicio = new KactusDiscovery.ServiceWrapper<IAppServerService>(host, port);
             com = _Servicio.Channel;
         }
 

@@ -67,8 +67,7 @@ namespace KNmTipceBD
             g_port = port;
             (com as IClientChannel)?.Abort();
 
-            var _Servicio = new KactusDiscovery.ServiceWrapper<IAppServerService>(host, port);
-            com = _Servicio.Channel;
+            com = new KactusDiscovery.ServiceWrapper<IAppServerService>(host, port).Channel;
         }
 
         /// <summary>
@@ -141,7 +140,7 @@ namespace KNmTipceBD
             object[] AdjustedParams; 
             // An array is passed through unchanged. Any other value is wrapped, so a scalar 5
             // becomes { 5 }.
-            if (Params is Object[] && !(Params is DBNull))
+            if (Params is Object[])
                 AdjustedParams = ((Object[])Params);
             else
             {
@@ -577,8 +576,7 @@ namespace KNmTipceBD
             {
                 var AdjustedParams = (object[])(pDataIN);
 
-                var value = com.GenerarRMT(AdjustedParams);
-                return value;
+                return com.GenerarRMT(AdjustedParams);
             }
             catch (FaultException error)
             {
